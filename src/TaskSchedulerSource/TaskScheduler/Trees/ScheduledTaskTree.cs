@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using umbraco.cms.presentation.Trees;
 using umbraco.BusinessLogic;
 using umbraco.BusinessLogic.Actions;
-using umbraco.businesslogic.Exceptions;
 using TaskScheduler.DAL;
 using TaskScheduler.Helpers;
 

@@ -4,7 +4,6 @@ using System.Xml.XPath;
 using umbraco.cms.presentation.Trees;
 using umbraco.BusinessLogic;
 using umbraco.BusinessLogic.Actions;
-using umbraco.businesslogic.Exceptions;
 using TaskScheduler.DAL;
 using TaskScheduler.Helpers;
 

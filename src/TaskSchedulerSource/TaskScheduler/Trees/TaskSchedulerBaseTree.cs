@@ -3,7 +3,6 @@ using System.Xml.XPath;
 using umbraco.cms.presentation.Trees;
 using umbraco.BusinessLogic;
 using umbraco.BusinessLogic.Actions;
-using umbraco.businesslogic.Exceptions;
 using TaskScheduler.DAL;
 
 namespace TaskScheduler.Trees
