@@ -88,6 +88,17 @@ namespace TaskScheduler.Tests
         }
 
         [Fact]
+        public void SeveralDueTasksEachMailTheirReport()
+        {
+            DateTime now = Now();
+            string[] notifiers = Enumerable.Range(0, 3).Select(i => SaveTask("Day", "due " + i, "/umbraco/default.aspx", false, now)).ToArray();
+
+            Page.Open(Handler);
+
+            Assert.All(notifiers, notifier => Assert.DoesNotContain("Error executing task", MailsTo(notifier).First()["Body"]));
+        }
+
+        [Fact]
         public void TasksNotDueBringNoMail()
         {
             DateTime now = Now();

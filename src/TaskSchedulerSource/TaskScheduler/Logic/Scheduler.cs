@@ -57,6 +57,7 @@ namespace TaskScheduler.Logic
                     StreamReader sr = new StreamReader(response.GetResponseStream());
                     result = sr.ReadToEnd();
                 }
+                response.Close();
             }
             catch (Exception ex)
             {
