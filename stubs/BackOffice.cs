@@ -62,25 +62,26 @@ namespace umbraco.presentation
             XmlTree tree = new XmlTree();
             StringBuilder javascript = new StringBuilder();
 
+            bool roots = string.IsNullOrEmpty(request["treeType"]);
+
             foreach (XmlElement registration in Registrations.SelectNodes("/backOffice/tree"))
             {
-                if (registration.GetAttribute("application") != request["app"])
+                if (registration.GetAttribute("application") != request["app"]
+                    || (roots ? registration.GetAttribute("initialize") != "true" : registration.GetAttribute("alias") != request["treeType"]))
                     continue;
 
                 BaseTree t = (BaseTree)Create(registration, request["app"]);
                 t.TreeAlias = registration.GetAttribute("alias");
-                if (string.IsNullOrEmpty(request["treeType"]) && registration.GetAttribute("initialize") == "true")
+                if (roots)
                 {
                     tree.Add(t.GetRootNode(registration.GetAttribute("title")));
                 }
-                else if (t.TreeAlias == request["treeType"])
+                else
                 {
                     t.id = int.Parse(request["id"]);
                     t.NodeKey = request["nodeKey"];
                     t.Render(ref tree);
                 }
-                else
-                    continue;
                 t.RenderJS(ref javascript);
             }
 
