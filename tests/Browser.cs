@@ -76,7 +76,11 @@ namespace TaskScheduler.Tests
                     fields[a["name"]] = a.ContainsKey("value") ? a["value"] : "on";
             }
             foreach (Match select in Regex.Matches(Html, "<select name=\"([^\"]*)\".*?</select>", RegexOptions.Singleline))
-                fields[select.Groups[1].Value] = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+            {
+                // with none selected, a browser posts the first option
+                Match option = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+                fields[select.Groups[1].Value] = (option.Success ? option : Regex.Match(select.Value, "<option value=\"([^\"]*)\"")).Groups[1].Value;
+            }
             foreach (Match area in Regex.Matches(Html, "<textarea [^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
                 fields[area.Groups[1].Value] = Regex.Replace(HttpUtility.HtmlDecode(area.Groups[2].Value), "^\r?\n", "");
             return fields;

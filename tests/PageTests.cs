@@ -65,9 +65,14 @@ namespace TaskScheduler.Tests
         }
 
         [Fact]
-        public void NewTaskOffersTheBackOfficeUsersAddress()
+        public void NewTaskOffersTheBackOfficeUsersAddressAndIsStoredOnceWhenSavedTwice()
         {
-            Assert.Equal("admin@example.com", Page.Open("plugins/TaskScheduler/Pages/ScheduleTask.aspx").Value("NotifyTextbox"));
+            Page page = Page.Open("plugins/TaskScheduler/Pages/ScheduleTask.aspx");
+            Assert.Equal("admin@example.com", page.Value("NotifyTextbox"));
+
+            string name = Guid.NewGuid().ToString("N");
+            page.Save("TaskNameTextBox", name, "UrlNameTextBox", "/", "DaysCheckboxList$0", "2").Save();
+            Assert.Single(TreeTests.Folder("Week").Nodes(), node => node.Contains(name));
         }
 
         [Fact]

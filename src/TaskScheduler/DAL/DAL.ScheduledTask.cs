@@ -37,21 +37,24 @@ namespace TaskScheduler.DAL
             rdr = Application.SqlHelper.ExecuteReader("SELECT *" +
                                                       " FROM TS_ScheduledTask where ScheduledTaskId =  @ScheduledTaskId "
                                                      , Application.SqlHelper.CreateParameter("@ScheduledTaskId", scheduledTaskId));
-            if (rdr.Read())
+            using (rdr)
             {
+                if (rdr.Read())
+                {
 
-                tmpScheduledTask.ExecuteDays = rdr.GetString("ExecuteDays");
-                tmpScheduledTask.ExecuteHour = rdr.GetInt("ExecuteHour");
-                tmpScheduledTask.ExecuteMinute = rdr.GetInt("ExecuteMinute");
-                tmpScheduledTask.ExecuteEvery = rdr.GetString("ExecuteEvery");
-                tmpScheduledTask.ScheduledTaskId = rdr.GetInt("ScheduledTaskId");
-                tmpScheduledTask.Taskname = rdr.GetString("ScheduledTaskName");
-                tmpScheduledTask.TaskNotifier = rdr.GetString("NotifyEmailAddress");
-                tmpScheduledTask.RunTaskAs = rdr.GetInt("RunTaskAs");
-                tmpScheduledTask.TaskUrl = rdr.GetString("TaskUrl");
-                tmpScheduledTask.UseOutputInReport = rdr.GetBoolean("UseOutputInReport");
+                    tmpScheduledTask.ExecuteDays = rdr.GetString("ExecuteDays");
+                    tmpScheduledTask.ExecuteHour = rdr.GetInt("ExecuteHour");
+                    tmpScheduledTask.ExecuteMinute = rdr.GetInt("ExecuteMinute");
+                    tmpScheduledTask.ExecuteEvery = rdr.GetString("ExecuteEvery");
+                    tmpScheduledTask.ScheduledTaskId = rdr.GetInt("ScheduledTaskId");
+                    tmpScheduledTask.Taskname = rdr.GetString("ScheduledTaskName");
+                    tmpScheduledTask.TaskNotifier = rdr.GetString("NotifyEmailAddress");
+                    tmpScheduledTask.RunTaskAs = rdr.GetInt("RunTaskAs");
+                    tmpScheduledTask.TaskUrl = rdr.GetString("TaskUrl");
+                    tmpScheduledTask.UseOutputInReport = rdr.GetBoolean("UseOutputInReport");
 
-            };
+                };
+            }
 
             return tmpScheduledTask;
         }
@@ -118,15 +121,18 @@ namespace TaskScheduler.DAL
             rdr = Application.SqlHelper.ExecuteReader("SELECT ScheduledTaskId,ExecuteEvery,  ScheduledTaskName" +
                                                       " FROM TS_ScheduledTask Where ExecuteEvery = @ExecuteEvery ORDER BY ScheduledTaskName"
                                                     , Application.SqlHelper.CreateParameter("@ExecuteEvery", executeOption));
-            while (rdr.Read())
+            using (rdr)
             {
-                tmpList.Add(new ScheduledTaskType()
+                while (rdr.Read())
                 {
-                    ScheduledTaskId = rdr.GetInt("ScheduledTaskId"),
-                    ExecuteEvery = rdr.GetString("ExecuteEvery"),
-                    Taskname = rdr.GetString("ScheduledTaskName")
+                    tmpList.Add(new ScheduledTaskType()
+                    {
+                        ScheduledTaskId = rdr.GetInt("ScheduledTaskId"),
+                        ExecuteEvery = rdr.GetString("ExecuteEvery"),
+                        Taskname = rdr.GetString("ScheduledTaskName")
 
-                });
+                    });
+                }
             }
 
             return tmpList;

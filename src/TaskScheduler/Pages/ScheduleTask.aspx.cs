@@ -111,7 +111,7 @@ namespace TaskScheduler
                     st.ExecuteMinute = int.Parse(MinuteDropdown.SelectedValue);
                 }
 
-                ScheduledTask.SaveScheduledTask(st);
+                ViewState["scheduledtaskid"] = ScheduledTask.SaveScheduledTask(st).ScheduledTaskId;
                 speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.info, "Url Schedule", string.Format("Scheduled task {0} {1}", st.Taskname, "Saved"));
             }
         }
@@ -182,7 +182,7 @@ namespace TaskScheduler
         {
             get
             {
-                string id = string.Format("{0}", Request.QueryString["scheduledtaskid"]);
+                string id = string.Format("{0}", ViewState["scheduledtaskid"] ?? Request.QueryString["scheduledtaskid"]);
                 int result = 0;
                 int.TryParse(id, out result);
                 return result;
