@@ -28,7 +28,7 @@ namespace umbraco.BusinessLogic
         static readonly object _sync = new object();
 
         /// <summary>
-        /// Writes one line an entry to the site's log file
+        /// Writes an entry, as one line, to the site's log file
         /// </summary>
         public static void Add(LogTypes type, int nodeId, string comment)
         {
